@@ -254,4 +254,70 @@ namespace PDFXCoreAPI
         PXC_Matrix Matrix_RectToRect([In] ref PXC_Rect rcFrom, [In] ref PXC_Rect rcTo);
 
     } // IMathHelper
+
+    /* Die folgenden Typen sind ohne Typbibliothek nachgetragen: ohne GUID, als einfache
+       Interfaces, Strukturen und Enums, nur mit den Membern, die SYDENOR.PDF.Common aufruft.
+    */
+    public interface PXC_Inst
+    {
+        IPXC_Document OpenDocumentFromFile(string sFileName, object pAuthCallback, IProgressMon pProgress, uint nFlags, uint nFlags2);
+        IPXC_OCContext CreateStdOCCtx();
+    }
+
+    public interface IPXC_Document
+    {
+        IPXC_Pages Pages { get; }
+        void Close(uint nFlags);
+    }
+
+    public interface IPXS_PDFVariant
+    {
+    }
+
+    public interface IAFS_Name
+    {
+    }
+
+    public interface IProgressMon
+    {
+    }
+
+    public interface IPXC_PageRenderParams
+    {
+    }
+
+    public struct PXC_Rect
+    {
+        public double left;
+        public double top;
+        public double right;
+        public double bottom;
+    }
+
+    public struct PXC_Matrix
+    {
+        public double a;
+        public double b;
+        public double c;
+        public double d;
+        public double e;
+        public double f;
+    }
+
+    public struct tagRECT
+    {
+        public int left;
+        public int top;
+        public int right;
+        public int bottom;
+    }
+
+    public enum PXC_BoxType
+    {
+        PBox_MediaBox
+    }
+
+    public enum PXC_PDFStandard
+    {
+    }
 }
