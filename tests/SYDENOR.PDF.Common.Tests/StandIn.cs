@@ -1,4 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using UglyToad.PdfPig;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -11,5 +18,33 @@ namespace SYDENOR.PDF.Common.Tests
     internal static class StandIn
     {
         public static readonly string PrinterName = Environment.GetEnvironmentVariable("SF_PRINTER") ?? "SFPrinter";
+
+        private static readonly string OutDir = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
+
+        /// <summary>
+        /// Runs print, waits until the queue is empty and returns the page count of each job
+        /// that the printer wrote meanwhile, in job order.
+        /// </summary>
+        public static List<int> PrintedJobs(Action print)
+        {
+            string[] before = Directory.Exists(OutDir) ? Directory.GetFiles(OutDir) : new string[0];
+            print();
+            for (int i = 0; i < 600 && Pending(); i++)
+            {
+                Thread.Sleep(100);
+            }
+            return Directory.GetFiles(OutDir).Except(before)
+                .OrderBy(f => int.Parse(Regex.Match(Path.GetFileName(f), @"^job_(\d+)").Groups[1].Value))
+                .Select(f => { using (PdfDocument d = PdfDocument.Open(f)) return d.NumberOfPages; })
+                .ToList();
+        }
+
+        private static bool Pending()
+        {
+            var lpstat = Process.Start(new ProcessStartInfo("lpstat", "-o " + PrinterName) { RedirectStandardOutput = true, UseShellExecute = false });
+            string jobs = lpstat.StandardOutput.ReadToEnd();
+            lpstat.WaitForExit();
+            return jobs.Trim().Length > 0;
+        }
     }
 }

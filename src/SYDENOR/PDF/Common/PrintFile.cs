@@ -200,7 +200,7 @@ namespace SYDENOR.PDF.Common
 
 			if (!System.IO.File.Exists(fileName))
 			{
-				SFDebug.LogDebug(prefix + "Datei ist gefunden.");
+				SFDebug.LogDebug(prefix + "Datei ist nicht gefunden.");
 				return false;
 			}
 

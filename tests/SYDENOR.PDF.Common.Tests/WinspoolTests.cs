@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using UglyToad.PdfPig.Content;
+using UglyToad.PdfPig.Writer;
+using Xunit;
+
+namespace SYDENOR.PDF.Common.Tests
+{
+    /// <summary>
+    /// Die Aufrufe über winspool.drv (stubs/winspool) und den Reader-Ersatz (stubs/acrobat).
+    /// </summary>
+    public class WinspoolTests
+    {
+        [Fact]
+        public void GetPrinterInfoGivesDriverAndPort()
+        {
+            string driver = null, port = null;
+            Assert.True(new PrintImageFile().GetPrinterInfo(StandIn.PrinterName, ref driver, ref port));
+            Assert.Equal("SYDENOR Stand-in Printer", driver);
+            Assert.Equal("cups-pdf:/", port);
+            Assert.False(new PrintImageFile().GetPrinterInfo("Unbekannt", ref driver, ref port));
+            Assert.Equal("", driver);
+            Assert.Equal("", port);
+        }
+
+        [Fact]
+        public void SetDefaultPrinterIsReadBack()
+        {
+            string before = PrintImageFile.GetDefaultPrinter();
+            var printFile = new PrintFile();
+            try
+            {
+                Assert.True(printFile.SetDefaultPrinter(StandIn.PrinterName));
+                Assert.Equal(StandIn.PrinterName, PrintImageFile.GetDefaultPrinter());
+                Assert.False(printFile.SetDefaultPrinter("Unbekannt"));
+            }
+            finally
+            {
+                if (before != null)
+                {
+                    printFile.SetDefaultPrinter(before);
+                }
+            }
+        }
+
+        [Fact]
+        public void PrintHandsPdfToTheReader()
+        {
+            string pdf = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
+            var builder = new PdfDocumentBuilder();
+            builder.AddPage(PageSize.A4);
+            builder.AddPage(PageSize.A4);
+            File.WriteAllBytes(pdf, builder.Build());
+            try
+            {
+                bool printed = false;
+                var jobs = StandIn.PrintedJobs(() => printed = new PrintFile().Print(pdf, StandIn.PrinterName, 10));
+                Assert.True(printed);
+                Assert.Equal(new[] { 2 }, jobs);
+                Assert.False(new PrintFile().Print(pdf + ".fehlt", StandIn.PrinterName, 10));
+            }
+            finally
+            {
+                File.Delete(pdf);
+            }
+        }
+    }
+}
