@@ -88,14 +88,14 @@ namespace PDFXCoreAPI
     }
     /* Summary: Параметры для рендеринга контента OC
     */
-    [ComImport, Guid("83818B9C-1826-4654-8EBC-710D89C9A368"), TypeIdentifier, InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [ComImport, Guid("83818B9C-1826-4654-8EBC-710D89C9A368"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IPXC_OCContext
     {
         [DispId(0x6001001D)]
         uint PrintContentFlags { [MethodImpl(MethodImplOptions.InternalCall)] get; [MethodImpl(MethodImplOptions.InternalCall)][param: In] set; }
     }
 
-    [ComImport, Guid("9FACB350-6307-4360-9D50-53C1E42F3C5F"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown), TypeIdentifier]
+    [ComImport, Guid("9FACB350-6307-4360-9D50-53C1E42F3C5F"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IPXC_Page
     {
         /// <summary>
@@ -120,7 +120,7 @@ namespace PDFXCoreAPI
 
     /* Summary: Коллекция объектов страниц IPXC_Page
     */
-    [ComImport, Guid("05403A24-06D0-4F8C-8435-30A86036B7F0"), TypeIdentifier, InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [ComImport, Guid("05403A24-06D0-4F8C-8435-30A86036B7F0"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IPXC_Pages
     {
         [DispId(1)]
@@ -205,7 +205,7 @@ namespace PDFXCoreAPI
     } // IAFS_FileSys
 
 
-    [ComImport, Guid("8BBF60F1-4F14-4B8A-AE83-B653777A1CFB"), InterfaceType(ComInterfaceType.InterfaceIsDual), TypeIdentifier]
+    [ComImport, Guid("8BBF60F1-4F14-4B8A-AE83-B653777A1CFB"), InterfaceType(ComInterfaceType.InterfaceIsDual)]
     public interface IAUX_Inst
     {
         [DispId(0x60020005), MethodImpl(MethodImplOptions.InternalCall)][return: MarshalAs(UnmanagedType.Interface)]
@@ -232,7 +232,7 @@ namespace PDFXCoreAPI
     } // IAUX_Inst
     /* Summary: Интерфейс объекта для хранения данных
     */
-    [ComImport, InterfaceType(ComInterfaceType.InterfaceIsIUnknown), TypeIdentifier, Guid("B26CD95F-588E-4DEF-8B29-1FDFB555AF19")]
+    [ComImport, InterfaceType(ComInterfaceType.InterfaceIsIUnknown), Guid("B26CD95F-588E-4DEF-8B29-1FDFB555AF19")]
     public interface IMemBlock
     {
         /// <summary>
@@ -242,7 +242,7 @@ namespace PDFXCoreAPI
         [MethodImpl(MethodImplOptions.InternalCall)]
         void SetData([In] nint pData, [In] uint nDataSize);
     } 
-    [ComImport, InterfaceType(ComInterfaceType.InterfaceIsIUnknown), TypeIdentifier, Guid("25EECADF-031B-4C5E-AF0A-F28A54FE7710")]
+    [ComImport, InterfaceType(ComInterfaceType.InterfaceIsIUnknown), Guid("25EECADF-031B-4C5E-AF0A-F28A54FE7710")]
     public interface IMathHelper
     {
 

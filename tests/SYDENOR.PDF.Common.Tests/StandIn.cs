@@ -1,8 +1,11 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using UglyToad.PdfPig;
@@ -28,6 +31,10 @@ namespace SYDENOR.PDF.Common.Tests
         public static List<int> PrintedJobs(Action print)
         {
             string[] before = Directory.Exists(OutDir) ? Directory.GetFiles(OutDir) : new string[0];
+            // Mono keeps a printer's settings after the first load, and later PrinterSettings get a
+            // default page with resolution Medium instead of the PPD's 300dpi. Like a new process, start without it.
+            ((Hashtable)typeof(PrinterSettings).Assembly.GetType("System.Drawing.Printing.PrintingServicesUnix")
+                .GetField("installed_printers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             print();
             for (int i = 0; i < 600 && Pending(); i++)
             {

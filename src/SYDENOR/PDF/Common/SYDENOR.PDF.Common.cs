@@ -727,7 +727,9 @@ namespace SYDENOR.PDF.Common
             // area.
             PXC_Matrix mtx = g_AUX.MathHelper.Matrix_RectToRect(ref rc, ref dimension.rcAR);
 
-            currentPage.DrawToDevice((uint)(int)ev.Graphics.GetHdc(), ref dimension.adjustedRect, ref mtx, flags, null, dimension.pROpt, null);
+            IntPtr hdc = ev.Graphics.GetHdc();
+            currentPage.DrawToDevice((uint)(int)hdc, ref dimension.adjustedRect, ref mtx, flags, null, dimension.pROpt, null);
+            ev.Graphics.ReleaseHdc(hdc);
 
 
 
