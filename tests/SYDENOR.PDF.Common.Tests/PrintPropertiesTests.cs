@@ -5,9 +5,12 @@ namespace SYDENOR.PDF.Common.Tests
 {
     public class PrintPropertiesTests
     {
+        // as PrintPDF hands them in
         private static PageSettings PageSettingsOfStandIn()
         {
-            return new PrinterSettings { PrinterName = StandIn.PrinterName }.DefaultPageSettings;
+            var printDocument = new PrintDocument();
+            printDocument.PrinterSettings.PrinterName = StandIn.PrinterName;
+            return printDocument.DefaultPageSettings;
         }
 
         [Fact]
