@@ -49,16 +49,14 @@ int GetDefaultPrinter(char *pszBuffer, int *pcchBuffer)
 /* wie "lpoptions -d name" */
 int SetDefaultPrinter(const char *pszPrinter)
 {
-	cups_dest_t *dests;
-	int i, ok = 0, num = cupsGetDests(&dests);
+	cups_dest_t *dests, *dest;
+	int i, ok, num = cupsGetDests(&dests);
 
-	for (i = 0; pszPrinter != NULL && i < num; i++) {
-		if (strcmp(dests[i].name, pszPrinter) == 0 && dests[i].instance == NULL)
-			ok = 1;
-	}
+	dest = pszPrinter != NULL ? cupsGetDest(pszPrinter, NULL, num, dests) : NULL;
+	ok = dest != NULL;
 	if (ok) {
 		for (i = 0; i < num; i++)
-			dests[i].is_default = strcmp(dests[i].name, pszPrinter) == 0 && dests[i].instance == NULL;
+			dests[i].is_default = &dests[i] == dest;
 		cupsSetDests(num, dests);
 	}
 	cupsFreeDests(num, dests);
