@@ -3,26 +3,19 @@ using System.IO;
 using System.Linq;
 using PDFXCoreAPI;
 using PDFXCoreAPI.Stub;
-using UglyToad.PdfPig.Content;
-using UglyToad.PdfPig.Writer;
 using Xunit;
 
 namespace SYDENOR.PDF.Common.Tests
 {
     public class PrintPDFFileTests : IDisposable
     {
-        private readonly string pdf = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
+        // A4 hoch, A4 quer, A5 quer
+        private readonly string pdf = StandIn.WritePdf((595, 842), (842, 595), (595, 420));
         private readonly Engine engine = new Engine();
         private readonly PrintPDFFile printPDFFile;
 
         public PrintPDFFileTests()
         {
-            // A4 hoch, A4 quer, A5 quer
-            var builder = new PdfDocumentBuilder();
-            builder.AddPage(PageSize.A4);
-            builder.AddPage(842, 595);
-            builder.AddPage(595, 420);
-            File.WriteAllBytes(pdf, builder.Build());
             PXC_Inst inst = engine;
             IAUX_Inst aux = new AuxEngine();
             printPDFFile = new PrintPDFFile(ref inst, ref aux);

@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using UglyToad.PdfPig;
+using UglyToad.PdfPig.Writer;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -23,6 +24,21 @@ namespace SYDENOR.PDF.Common.Tests
         public static readonly string PrinterName = Environment.GetEnvironmentVariable("SF_PRINTER") ?? "SFPrinter";
 
         private static readonly string OutDir = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
+
+        /// <summary>
+        /// Writes a PDF with one page per (width, height) in points to a new temporary file.
+        /// </summary>
+        public static string WritePdf(params (double width, double height)[] pages)
+        {
+            string pdf = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
+            var builder = new PdfDocumentBuilder();
+            foreach (var page in pages)
+            {
+                builder.AddPage(page.width, page.height);
+            }
+            File.WriteAllBytes(pdf, builder.Build());
+            return pdf;
+        }
 
         /// <summary>
         /// Runs print, waits until the queue is empty and returns the page count of each job

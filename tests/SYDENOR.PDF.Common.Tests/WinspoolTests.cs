@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using UglyToad.PdfPig.Content;
-using UglyToad.PdfPig.Writer;
 using Xunit;
 
 namespace SYDENOR.PDF.Common.Tests
@@ -46,11 +44,7 @@ namespace SYDENOR.PDF.Common.Tests
         [Fact]
         public void PrintHandsPdfToTheReader()
         {
-            string pdf = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
-            var builder = new PdfDocumentBuilder();
-            builder.AddPage(PageSize.A4);
-            builder.AddPage(PageSize.A4);
-            File.WriteAllBytes(pdf, builder.Build());
+            string pdf = StandIn.WritePdf((595, 842), (595, 842));
             try
             {
                 bool printed = false;
