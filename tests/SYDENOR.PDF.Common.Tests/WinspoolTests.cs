@@ -1,11 +1,13 @@
 using System;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using Xunit;
 
 namespace SYDENOR.PDF.Common.Tests
 {
     /// <summary>
-    /// Die Aufrufe über winspool.drv (stubs/winspool) und den Reader-Ersatz (stubs/acrobat).
+    /// Die Aufrufe über winspool.drv (stubs/winspool), den Reader-Ersatz (stubs/acrobat) und den rundll32-Ersatz (stubs/rundll32).
     /// </summary>
     public class WinspoolTests
     {
@@ -56,6 +58,27 @@ namespace SYDENOR.PDF.Common.Tests
             finally
             {
                 File.Delete(pdf);
+            }
+        }
+
+        [Fact]
+        public void PrintHandsImageToRundll32()
+        {
+            string png = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
+            using (var bitmap = new Bitmap(40, 20))
+            {
+                bitmap.Save(png, ImageFormat.Png);
+            }
+            try
+            {
+                bool printed = false;
+                var jobs = StandIn.PrintedJobs(() => printed = new PrintFile().Print(png, StandIn.PrinterName, 10));
+                Assert.True(printed);
+                Assert.Equal(new[] { 1 }, jobs);
+            }
+            finally
+            {
+                File.Delete(png);
             }
         }
     }
