@@ -301,6 +301,10 @@ namespace SYDENOR.PDF.Common
 
 				return false;
 			}
+			finally
+			{
+				print?.Dispose();
+			}
 
 			if (setDefaultPrinter)
 			{
@@ -322,8 +326,7 @@ namespace SYDENOR.PDF.Common
 		{
 			try
 			{
-				// Any outcome other than a Win32Exception counts as a valid verb. That includes
-				// the empty string returned on the first-call path.
+				// Any outcome other than a Win32Exception counts as a valid verb.
 				this.AssocQueryString( AssocStr.Command, testFilename + extension, verb );
 				return true;
 			}
@@ -345,10 +348,10 @@ namespace SYDENOR.PDF.Common
 				verb,
 				null,
 				ref length );
-			// Any other first-call result returns an empty string and raises no exception.
+			// Any other first-call result is raised as a Win32Exception, like the second call's.
 			if ( ret != 1 )
 			{
-				return "";
+				throw new Win32Exception( (int)ret );
 			}
 
 			StringBuilder sb = new StringBuilder( (int)length );
@@ -356,7 +359,7 @@ namespace SYDENOR.PDF.Common
 				AssocF.None,
 				association,
 				extension,
-				null,
+				verb,
 				sb,
 				ref length );
 			// 0 is S_OK. Every other HRESULT is raised as a Win32Exception, which CheckExtension

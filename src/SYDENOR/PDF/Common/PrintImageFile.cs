@@ -472,9 +472,19 @@ namespace SYDENOR.PDF.Common
 
 			string prefix = string.Format( "PrintImage({0}, {1}, {2}) - ", fileName, printerName, timeoutseconds );
 
-			// This call sits outside the try block. An invalid printer name throws out of
-			// PrintImage instead of returning false.
-			PrinterInfo2 printerProperty = GetPrinterProperty( printerName );
+			PrinterInfo2 printerProperty;
+
+			// An invalid printer name makes GetPrinterProperty throw. PrintImage then returns false.
+			try
+			{
+				printerProperty = GetPrinterProperty( printerName );
+			}
+			catch ( Win32Exception e )
+			{
+				SFDebug.LogDebug( prefix + "Drucker ungültig. Message: " + e.Message );
+
+				return false;
+			}
 
 			var timeOut = TimeSpan.FromSeconds( timeoutseconds );
 
@@ -487,7 +497,12 @@ namespace SYDENOR.PDF.Common
 				// The Acrobat executable path is read from the default value of
 				// HKCR\Software\Adobe\Acrobat\Exe. If any key is missing, a NullReferenceException
 				// is thrown outside the try block.
-				var path = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey( "Software" ).OpenSubKey( "Adobe" ).OpenSubKey( "Acrobat" ).OpenSubKey( "Exe" ).GetValue( "" ).ToString();
+				string path;
+
+				using ( RegistryKey exeKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey( @"Software\Adobe\Acrobat\Exe" ) )
+				{
+					path = exeKey.GetValue( "" ).ToString();
+				}
 
 				processCommand = path;
 
@@ -569,6 +584,10 @@ namespace SYDENOR.PDF.Common
 				SFDebug.LogDebug( prefix + "Fehler während der Ausführung. nType: " + e.GetType()?.ToString() + " Message: " + e.Message );
 
 				return false;
+			}
+			finally
+			{
+				print?.Dispose();
 			}
 
 			return success;

@@ -643,6 +643,7 @@ namespace SYDENOR.PDF.Common
                     Graphics graphics = pageSettings.PrinterSettings.CreateMeasurementGraphics();
                     printerResolutionX = (int)graphics.DpiX;
                     printerResolutionY = (int)graphics.DpiY;
+                    graphics.Dispose();
                 }
                 // Some drivers report no vertical resolution. The horizontal one is used instead,
                 // which assumes square dots.
