@@ -615,13 +615,13 @@ namespace SYDENOR.PDF.Common
 
                 // The drawing area is the whole printable area, and margins are not applied.
                 // Truncation gives whole hundredths of an inch.
-                Rectangle adjustedPrintableAreaRectKreatuk = Rectangle.Truncate(realPrintableArea);
+                Rectangle truncatedPrintableArea = Rectangle.Truncate(realPrintableArea);
 
                 dimension.adjustedRect = new tagRECT();
-                dimension.adjustedRect.left = adjustedPrintableAreaRectKreatuk.Left;
-                dimension.adjustedRect.right = adjustedPrintableAreaRectKreatuk.Right;
-                dimension.adjustedRect.top = adjustedPrintableAreaRectKreatuk.Top;
-                dimension.adjustedRect.bottom = adjustedPrintableAreaRectKreatuk.Bottom;
+                dimension.adjustedRect.left = truncatedPrintableArea.Left;
+                dimension.adjustedRect.right = truncatedPrintableArea.Right;
+                dimension.adjustedRect.top = truncatedPrintableArea.Top;
+                dimension.adjustedRect.bottom = truncatedPrintableArea.Bottom;
 
                 PrinterResolutionKind printerResolutionKind = pageSettings.PrinterResolution.Kind;
                 int printerResolutionX;
