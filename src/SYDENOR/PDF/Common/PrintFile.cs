@@ -99,7 +99,7 @@ namespace SYDENOR.PDF.Common
 
 			// Version 6.2.9200 is the version number reported for Windows 8. At this version or
 			// later, the raw verb list is filtered through CheckExtension.
-			Version apiVista = new Version(6, 2, 9200, 0);
+			Version apiWindows8 = new Version(6, 2, 9200, 0);
 
 			// Testdatei für den Aufruf von System-Methoden zur Bestimmung gültiger Verben
 			String target = testFilename + fileExtension;
@@ -120,7 +120,7 @@ namespace SYDENOR.PDF.Common
 
 			// Rückgabe der Verben; ab Windows 8 werden nur Verben zurückgegeben, für die ein Befehl registriert ist.
 			// => Funktionsaufruf CheckExtension ist notwendig um die richtigen Verben zu ermitteln.
-			if ( Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.OSVersion.Version >= apiVista)
+			if ( Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.OSVersion.Version >= apiWindows8)
 			{
 				// Only verbs that AssocQueryString resolves without a Win32Exception are kept.
 				return verben.Where ( verb => CheckExtension( fileExtension, verb ) ).ToArray ();

@@ -181,7 +181,7 @@ namespace SYDENOR.PDF.Common
 		public enum PrinterProperty
 		{
 			/// <summary>
-			/// This only lists names and is not used by the code shown. Its values have no relation
+			/// This only lists names and is not used in this library. Its values have no relation
 			/// to the field offsets in PrinterInfo2.
 			/// </summary>
 			ServerName,
@@ -467,7 +467,7 @@ namespace SYDENOR.PDF.Common
 		{
 			bool success = false;
 			bool isPdfFile = false;
-			string pdfCommand = string.Empty;
+			string processArguments = string.Empty;
 			string processCommand = string.Empty;
 
 			string prefix = string.Format( "PrintImage({0}, {1}, {2}) - ", fileName, printerName, timeoutseconds );
@@ -508,10 +508,10 @@ namespace SYDENOR.PDF.Common
 
 				// "/t" is Adobe Reader's print-to switch. It takes the file, printer name, driver
 				// and port as four separately quoted arguments.
-				pdfCommand = "/t \"" + fileName + "\" \"" + printerProperty.PrinterName + "\" \"" + printerProperty.DriverName + "\" \"" + printerProperty.PortName + "\"";
+				processArguments = "/t \"" + fileName + "\" \"" + printerProperty.PrinterName + "\" \"" + printerProperty.DriverName + "\" \"" + printerProperty.PortName + "\"";
 
 				SFDebug.LogDebug( prefix + "Adobe Reader Pfad: " + path );
-				SFDebug.LogDebug( prefix + "Adobe Reader Argumente: " + pdfCommand );
+				SFDebug.LogDebug( prefix + "Adobe Reader Argumente: " + processArguments );
 			}
 			else
 			{
@@ -519,14 +519,14 @@ namespace SYDENOR.PDF.Common
 
 				// ImageView_PrintTo in shimgvw.dll takes "/pt" followed by the same four quoted
 				// values: file, printer, driver and port.
-				pdfCommand = Environment.SystemDirectory + @"\shimgvw.dll,ImageView_PrintTo /pt """
+				processArguments = Environment.SystemDirectory + @"\shimgvw.dll,ImageView_PrintTo /pt """
 					+ fileName + "\" \"" + printerProperty.PrinterName + "\" \""
 					+ printerProperty.DriverName + "\" \"" + printerProperty.PortName + "\"";
 			}
 
 			ProcessStartInfo startInfoPrint;
 
-			startInfoPrint = new ProcessStartInfo( processCommand, pdfCommand );
+			startInfoPrint = new ProcessStartInfo( processCommand, processArguments );
 
 			Process print = null;
 
