@@ -664,10 +664,10 @@ namespace SYDENOR.PDF.Common
                 }
 
                 // Umrechnung von 1/100 Zoll in Druckerpunkte
-                dimension.adjustedRect.left = (int)(dimension.adjustedRect.left * printerResolutionX / 100);
-                dimension.adjustedRect.right = (int)(dimension.adjustedRect.right * printerResolutionX / 100);
-                dimension.adjustedRect.top = (int)(dimension.adjustedRect.top * printerResolutionY / 100);
-                dimension.adjustedRect.bottom = (int)(dimension.adjustedRect.bottom * printerResolutionY / 100);
+                dimension.adjustedRect.left = dimension.adjustedRect.left * printerResolutionX / 100;
+                dimension.adjustedRect.right = dimension.adjustedRect.right * printerResolutionX / 100;
+                dimension.adjustedRect.top = dimension.adjustedRect.top * printerResolutionY / 100;
+                dimension.adjustedRect.bottom = dimension.adjustedRect.bottom * printerResolutionY / 100;
 
                 if (SFDebug.debug)
                 {
